@@ -1,4 +1,6 @@
 using RimAlarm;
+using RimWorldStub;
+using Verse;
 using Xunit;
 
 namespace RimAlarm.Tests
@@ -26,6 +28,17 @@ namespace RimAlarm.Tests
             Assert.Equal(7, RimAlarmMod.Settings.targetHour);
             Assert.Equal(10, RimAlarmMod.Settings.snoozeMinutes);
             Assert.Equal("Feed the cat", RimAlarmMod.Settings.customMessage);
+        }
+
+        [Fact]
+        public void MainTabOpensFromMainButtonDefAndShowsNoAlarm()
+        {
+            Find.WindowStack.Add(DefDatabase<MainButtonDef>.GetNamedSilentFail("RimAlarm").TabWindow);
+
+            string screen = Host.Frame();
+
+            Assert.Contains("=== MainTabWindow_RimAlarm ===", screen);
+            Assert.Contains("No alarm is set.", screen);
         }
     }
 }
