@@ -51,6 +51,21 @@ namespace RimAlarm.Tests
             new Game();
         }
 
+        protected static void OpenTab()
+        {
+            Find.WindowStack.Add(DefDatabase<MainButtonDef>.GetNamedSilentFail("RimAlarm").TabWindow);
+        }
+
+        /// <summary>
+        /// Starts an alarm, moves its end time into the past and runs a frame, so it rings.
+        /// </summary>
+        protected static string Ring()
+        {
+            RimAlarmManager.StartFromSettings();
+            Field(typeof(RimAlarmManager), "alarmEndsAt").SetValue(null, DateTime.Now.AddMinutes(-1));
+            return Host.Frame();
+        }
+
         protected static FieldInfo Field(Type type, string name)
         {
             return type.GetField(name, BindingFlags.NonPublic | BindingFlags.Static);
