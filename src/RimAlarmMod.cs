@@ -314,10 +314,8 @@ namespace RimAlarm
                 return "RimAlarm_NoActiveAlarm".Translate();
             }
 
-            TimeSpan remaining = RemainingTime;
-
             return "RimAlarm_AlarmSummary".Translate(
-                FormatTimeSpan(remaining),
+                FormatTimeSpan(RemainingTime),
                 alarmEndsAt.ToString("HH:mm")
             );
         }
